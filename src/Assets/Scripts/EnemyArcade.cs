@@ -19,7 +19,7 @@ public class EnemyArcade : MonoBehaviour
         player = GameObject.Find("Player").gameObject;
         manager = GameObject.Find("GameManager").GetComponent<GameManagerArcade>();
 
-        life = 1 + (manager.waveSpawned / 3);
+        life = initialLife > 0 ? initialLife : 1 + (manager.waveSpawned / 3);
         fictiveLife = life;
 
         speed = 1.5f + (manager.waveSpawned / 5 * 0.2f);
