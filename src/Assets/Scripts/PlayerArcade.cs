@@ -144,7 +144,7 @@ public class PlayerArcade : MonoBehaviour
     public void SetUpLifeUI()
     {
         imgLife.color = life > 3 ? Color.green : Color.red;
-        imgLife.fillAmount = (float)((float)life / 10);
+        imgLife.fillAmount = (float)life / 10;
     }
 
     private EnemyArcade SearchTarget()
@@ -217,7 +217,7 @@ public class PlayerArcade : MonoBehaviour
                 {
                     allEnemy.AddRange(manager.miniQuad[x - 1, y].GetComponent<MiniQuad>().listEnemy);
                     allEnemy.AddRange(manager.miniQuad[x - 1, y - 1].GetComponent<MiniQuad>().listEnemy);
-                    allEnemy.AddRange(manager.miniQuad[x, y + -1].GetComponent<MiniQuad>().listEnemy);
+                    allEnemy.AddRange(manager.miniQuad[x, y - 1].GetComponent<MiniQuad>().listEnemy);
                     if (allEnemy.Count > 0)
                     {
                         return GetClosestEnemy(allEnemy);
@@ -240,8 +240,8 @@ public class PlayerArcade : MonoBehaviour
 
             if (y == 8 && x != 0 && x != 8)
             {
-                allEnemy.AddRange(manager.miniQuad[x - 1, y + -1].GetComponent<MiniQuad>().listEnemy);
-                allEnemy.AddRange(manager.miniQuad[x, y + -1].GetComponent<MiniQuad>().listEnemy);
+                allEnemy.AddRange(manager.miniQuad[x - 1, y - 1].GetComponent<MiniQuad>().listEnemy);
+                allEnemy.AddRange(manager.miniQuad[x, y - 1].GetComponent<MiniQuad>().listEnemy);
                 allEnemy.AddRange(manager.miniQuad[x + 1, y - 1].GetComponent<MiniQuad>().listEnemy);
                 allEnemy.AddRange(manager.miniQuad[x - 1, y].GetComponent<MiniQuad>().listEnemy);
                 allEnemy.AddRange(manager.miniQuad[x + 1, y].GetComponent<MiniQuad>().listEnemy);
