@@ -73,7 +73,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         internal override bool Gone => gone;
         internal bool Live => active && !dying && !gone && (transform.parent == null || transform.parent.gameObject.Live);

@@ -16,7 +16,7 @@ public class EnemyArcade : MonoBehaviour
 
     void Start()
     {
-        player = GameObject.Find("Player").gameObject;
+        player = GameObject.Find("Player");
         manager = GameObject.Find("GameManager").GetComponent<GameManagerArcade>();
 
         life = initialLife > 0 ? initialLife : 1 + (manager.waveSpawned / 3);

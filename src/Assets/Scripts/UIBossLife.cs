@@ -15,6 +15,6 @@ public class UIBossLife : MonoBehaviour
 
     private void OnDestroy()
     {
-        GameObject.Find("GameManager").gameObject.GetComponent<GameManagerArcade>().uiUpgrade.SelectUpgradeBoss();
+        GameObject.Find("GameManager").GetComponent<GameManagerArcade>().uiUpgrade.SelectUpgradeBoss();
     }
 }
