@@ -33,9 +33,9 @@ public class GameManagerArcade : MonoBehaviour
         miniQuad = new GameObject[9, 9];
         for (int i = 0; i < miniQuadList.Count; i++)
         {
-            MiniQuad gameObj = miniQuadList[i].GetComponent<MiniQuad>();
-            gameObj.x = i % 9;
-            gameObj.y = i / 9;
+            MiniQuad quad = miniQuadList[i].GetComponent<MiniQuad>();
+            quad.x = i % 9;
+            quad.y = i / 9;
 
             miniQuad[i % 9, i / 9] = miniQuadList[i];
         }
